@@ -150,9 +150,9 @@ namespace AITranslate
 
             // 左位置の調整
             if (left < screenX) left = screenX;
-            else if (left + width > screenWidth) left = screenWidth - width;
+            else if (left + width > screenX + screenWidth) left = screenX + screenWidth - width;
             if (top < screenY) top = screenY;
-            else if (top + height > screenHeight) top = screenHeight - height;
+            else if (top + height > screenY + screenHeight) top = screenY + screenHeight - height;
         }
 
         /// <summary>
@@ -213,6 +213,7 @@ namespace AITranslate
                     p.Start();
                     p.WaitForExit();
                     result = p.ExitCode;
+                    p.Dispose();
                 }
                 catch (System.Exception)
                 {
@@ -236,7 +237,7 @@ namespace AITranslate
                     psi.FileName = checkerPath;
 
                     psi.Arguments = "CALL_UPDATE";
-                    Process.Start(psi);
+                    Process.Start(psi)?.Dispose();
                 }
                 catch (System.Exception)
                 {

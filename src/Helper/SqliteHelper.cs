@@ -212,7 +212,9 @@ namespace AITranslate.Helper
             public SqlCursor(IntPtr sqlStmt)
             {
                 mSqlCursor = sqlStmt;
-                MoveToFirst();
+                // 只读的查询语句移动到首行；写入语句等绑定参数后由 Step 执行
+                if (NativeMethods.sqlite3_stmt_readonly(sqlStmt) != 0)
+                    MoveToFirst();
             }
 
             ~SqlCursor()
@@ -537,7 +539,8 @@ namespace AITranslate.Helper
             #region 回调定义
 
             // 定义更新钩子的委托类型
-            internal delegate void SqliteUpdateCallBack(byte[] vValue, int iType, string vDbName, string vTableName, int iRowID);
+            [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+            internal delegate void SqliteUpdateCallBack(IntPtr vValue, int iType, string vDbName, string vTableName, long iRowID);
 
             #endregion
 
@@ -592,6 +595,9 @@ namespace AITranslate.Helper
 
             [DllImport("sqlcipher.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi)]
             internal static extern int sqlite3_step(IntPtr sqlite3_stmt);
+
+            [DllImport("sqlcipher.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi)]
+            internal static extern int sqlite3_stmt_readonly(IntPtr sqlite3_stmt);
 
             [DllImport("sqlcipher.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi)]
             internal static extern int sqlite3_finalize(IntPtr sqlite3_stmt);
@@ -672,7 +678,7 @@ namespace AITranslate.Helper
                 CloseDataBase();
 
             mSqlDbPointer = new IntPtr();
-            int iFlags = isReadonly ? (SQLITE_OPEN_CREATE | SQLITE_OPEN_READONLY | SQLITE_OPEN_NOMUTEX)
+            int iFlags = isReadonly ? (SQLITE_OPEN_READONLY | SQLITE_OPEN_NOMUTEX)
                 : (SQLITE_OPEN_CREATE | SQLITE_OPEN_READWRITE | SQLITE_OPEN_NOMUTEX);
             UTF8Encoding utf8 = new UTF8Encoding();
             byte[] bytes = utf8.GetBytes(dbPath + "\0");
@@ -681,6 +687,7 @@ namespace AITranslate.Helper
             if (!ret)
             {
                 mDbPath = "";
+                NativeMethods.sqlite3_close_v2(mSqlDbPointer);
                 mSqlDbPointer = IntPtr.Zero;
                 mIsReadonly = true;
                 mQueryTimeoutMs = 0;
@@ -706,6 +713,7 @@ namespace AITranslate.Helper
             {
                 mLastSqlCode = NativeMethods.sqlite3_close_v2(mSqlDbPointer);
                 mSqlDbPointer = IntPtr.Zero;
+                mIsKeySubmitted = false;
             }
         }
 
@@ -719,7 +727,7 @@ namespace AITranslate.Helper
             if (mSqlDbPointer == IntPtr.Zero)
                 return false;
 
-            mLastSqlCode = NativeMethods.sqlite3_key(mSqlDbPointer, key, key.Length);
+            mLastSqlCode = NativeMethods.sqlite3_key(mSqlDbPointer, key, Encoding.Default.GetByteCount(key));
             mIsKeySubmitted = mLastSqlCode == SQLITE_OK;
             return mIsKeySubmitted;
         }
@@ -729,7 +737,7 @@ namespace AITranslate.Helper
             if (mSqlDbPointer == IntPtr.Zero)
                 return false;
 
-            mLastSqlCode = NativeMethods.sqlite3_rekey(mSqlDbPointer, key, key.Length);
+            mLastSqlCode = NativeMethods.sqlite3_rekey(mSqlDbPointer, key, Encoding.Default.GetByteCount(key));
             mIsKeySubmitted = mLastSqlCode == SQLITE_OK;
             return mIsKeySubmitted;
         }

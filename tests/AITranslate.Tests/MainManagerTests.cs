@@ -13,7 +13,7 @@ namespace AITranslate.Tests
     // ユーザーデータの場所 (XDG_CONFIG_HOME) とレジストリ (MONO_REGISTRY_PATH) は tests/run.sh が一時フォルダに向ける。
     public class MainManagerTests
     {
-        // 前回までの起動を終える: MainManager は接続と読み残したカーソルの後片付けをファイナライザーに任せている
+        // 前回までの起動を終える: MainManager は接続の後片付けをファイナライザーに任せている
         private static MainManager Restart(MainManager previous = null)
         {
             if (previous != null) previous.CloseDB();

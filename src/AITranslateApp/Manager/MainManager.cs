@@ -268,6 +268,7 @@ namespace AITranslate.Manager
                     result &= mSqlHelper.ExecuteQuery(QueryUsageTableCreate);
                     result &= mSqlHelper.ExecuteQuery("COMMIT TRANSACTION create_table");
                 }
+                else cursor.Close();
 
                 // PropertiesTableの存在確認
                 cursor = mSqlHelper.GetQueryCursor(QueryPropTableExistCheck);
@@ -279,6 +280,7 @@ namespace AITranslate.Manager
                     result &= mSqlHelper.ExecuteQuery(QueryPropertiesTableCreate);
                     result &= mSqlHelper.ExecuteQuery("COMMIT TRANSACTION create_table");
                 }
+                else cursor.Close();
             }
 
             mSqlHelper.SetChangedCallBack(callBack);
@@ -573,7 +575,7 @@ namespace AITranslate.Manager
             builder.Append(QueryKeyRecordsSelect);
 
             var cursor = mSqlHelper.GetQueryCursor(builder.ToString());
-            if ((cursor == null) || (!cursor.ExistRow())) return list;
+            if ((cursor == null) || (!cursor.ExistRow())) { cursor?.Close(); return list; }
 
             cursor.MoveToBeforeFirst();
             while (cursor.MoveToNext())
@@ -599,7 +601,7 @@ namespace AITranslate.Manager
             builder.Append(QueryStateRecordsSelect);
 
             var cursor = mSqlHelper.GetQueryCursor(builder.ToString());
-            if ((cursor == null) || (!cursor.ExistRow())) return list;
+            if ((cursor == null) || (!cursor.ExistRow())) { cursor?.Close(); return list; }
 
             cursor.MoveToBeforeFirst();
             while (cursor.MoveToNext())
@@ -631,7 +633,7 @@ namespace AITranslate.Manager
             builder.Append(QueryUsageRecordsSelect);
 
             var cursor = mSqlHelper.GetQueryCursor(builder.ToString());
-            if ((cursor == null) || (!cursor.ExistRow())) return list;
+            if ((cursor == null) || (!cursor.ExistRow())) { cursor?.Close(); return list; }
 
             cursor.MoveToBeforeFirst();
             while (cursor.MoveToNext())
@@ -663,7 +665,7 @@ namespace AITranslate.Manager
             builder.Append(QueryPropertiesRecordsSelect);
 
             var cursor = mSqlHelper.GetQueryCursor(builder.ToString());
-            if ((cursor == null) || (!cursor.ExistRow())) return dict;
+            if ((cursor == null) || (!cursor.ExistRow())) { cursor?.Close(); return dict; }
 
             cursor.MoveToBeforeFirst();
             while (cursor.MoveToNext())
