@@ -9,6 +9,7 @@ using Microsoft.Web.WebView2.Core;
 namespace AITranslate
 {
     using Constants;
+    using Data;
     using Helper;
     using Manager;
     using Utils;
@@ -105,15 +106,15 @@ namespace AITranslate
             if (mManager == null || mManager.Properties == null) return;
 
             // キーが取得できず読み込めない場合や、変数が破損してdoubleに変換できない場合はデフォルトの座標・サイズにしておく
-            double left = 10.0, top = 10.0, width = 720.0, height = 500.0;
+            double left = PropData.MainWindow_Left_Init, top = PropData.MainWindow_Top_Init, width = PropData.MainWindow_Width_Init, height = PropData.MainWindow_Height_Init;
 
             // 読み出せている（初回起動ではない）場合、読み出した座標・サイズで上書きしておく
-            if (mManager.Properties.ContainsKey("MainWindow_Left"))
+            if (mManager.Properties.ContainsKey(PropData.MainWindow_Left))
             {
-                if (!double.TryParse(mManager.Properties["MainWindow_Left"], out left)) left = 10.0;
-                if (!double.TryParse(mManager.Properties["MainWindow_Top"], out top)) top = 10.0;
-                if (!double.TryParse(mManager.Properties["MainWindow_Width"], out width)) width = 720.0;
-                if (!double.TryParse(mManager.Properties["MainWindow_Height"], out height)) height = 500.0;
+                if (!double.TryParse(mManager.Properties[PropData.MainWindow_Left], out left)) left = PropData.MainWindow_Left_Init;
+                if (!double.TryParse(mManager.Properties[PropData.MainWindow_Top], out top)) top = PropData.MainWindow_Top_Init;
+                if (!double.TryParse(mManager.Properties[PropData.MainWindow_Width], out width)) width = PropData.MainWindow_Width_Init;
+                if (!double.TryParse(mManager.Properties[PropData.MainWindow_Height], out height)) height = PropData.MainWindow_Height_Init;
             }
 
             // 座標やサイズの範囲チェックし、問題があれば調整
@@ -124,11 +125,11 @@ namespace AITranslate
             this.Top = top;
             this.Width = width;
             this.Height = height;
-            if (mManager.Properties.ContainsKey("MainWindow_Left"))
+            if (mManager.Properties.ContainsKey(PropData.MainWindow_Left))
             {
-                string sheetState = mManager.Properties["MainWindow_State"];
-                if (sheetState == WindowState.Maximized.ToString()) WindowState = WindowState.Maximized;
-                else if (sheetState == WindowState.Minimized.ToString()) WindowState = WindowState.Minimized;
+                string windowState = mManager.Properties[PropData.MainWindow_State];
+                if (windowState == WindowState.Maximized.ToString()) WindowState = WindowState.Maximized;
+                else if (windowState == WindowState.Minimized.ToString()) WindowState = WindowState.Minimized;
                 else WindowState = WindowState.Normal;
             }
         }
@@ -183,13 +184,13 @@ namespace AITranslate
         /// </summary>
         private void SaveWindowPosition()
         {
-            mManager.Properties["MainWindow_Left"] = this.Left.ToString();
-            mManager.Properties["MainWindow_Top"] = this.Top.ToString();
-            mManager.Properties["MainWindow_Width"] = this.Width.ToString();
-            mManager.Properties["MainWindow_Height"] = this.Height.ToString();
-            string sheetState = this.WindowState.ToString();
-            if (WindowState == WindowState.Minimized) sheetState = WindowState.Normal.ToString();
-            mManager.Properties["MainWindow_State"] = sheetState;
+            mManager.Properties[PropData.MainWindow_Left] = this.Left.ToString();
+            mManager.Properties[PropData.MainWindow_Top] = this.Top.ToString();
+            mManager.Properties[PropData.MainWindow_Width] = this.Width.ToString();
+            mManager.Properties[PropData.MainWindow_Height] = this.Height.ToString();
+            string windowState = this.WindowState.ToString();
+            if (WindowState == WindowState.Minimized) windowState = WindowState.Normal.ToString();
+            mManager.Properties[PropData.MainWindow_State] = windowState;
 
             mManager.SavePropDatas();
         }
