@@ -570,11 +570,7 @@ namespace AITranslate.Manager
         {
             List<KeyData> list = new List<KeyData>();
 
-            // Query
-            System.Text.StringBuilder builder = new System.Text.StringBuilder();
-            builder.Append(QueryKeyRecordsSelect);
-
-            var cursor = mSqlHelper.GetQueryCursor(builder.ToString());
+            var cursor = mSqlHelper.GetQueryCursor(QueryKeyRecordsSelect);
             if ((cursor == null) || (!cursor.ExistRow())) { cursor?.Close(); return list; }
 
             cursor.MoveToBeforeFirst();
@@ -596,11 +592,7 @@ namespace AITranslate.Manager
         {
             List<StateData> list = new List<StateData>();
 
-            // Query
-            System.Text.StringBuilder builder = new System.Text.StringBuilder();
-            builder.Append(QueryStateRecordsSelect);
-
-            var cursor = mSqlHelper.GetQueryCursor(builder.ToString());
+            var cursor = mSqlHelper.GetQueryCursor(QueryStateRecordsSelect);
             if ((cursor == null) || (!cursor.ExistRow())) { cursor?.Close(); return list; }
 
             cursor.MoveToBeforeFirst();
@@ -628,11 +620,7 @@ namespace AITranslate.Manager
         {
             List<UsageData> list = new List<UsageData>();
 
-            // Query
-            System.Text.StringBuilder builder = new System.Text.StringBuilder();
-            builder.Append(QueryUsageRecordsSelect);
-
-            var cursor = mSqlHelper.GetQueryCursor(builder.ToString());
+            var cursor = mSqlHelper.GetQueryCursor(QueryUsageRecordsSelect);
             if ((cursor == null) || (!cursor.ExistRow())) { cursor?.Close(); return list; }
 
             cursor.MoveToBeforeFirst();
@@ -660,11 +648,7 @@ namespace AITranslate.Manager
         {
             PropData dict = new PropData();
 
-            // Query
-            System.Text.StringBuilder builder = new System.Text.StringBuilder();
-            builder.Append(QueryPropertiesRecordsSelect);
-
-            var cursor = mSqlHelper.GetQueryCursor(builder.ToString());
+            var cursor = mSqlHelper.GetQueryCursor(QueryPropertiesRecordsSelect);
             if ((cursor == null) || (!cursor.ExistRow())) { cursor?.Close(); return dict; }
 
             cursor.MoveToBeforeFirst();
