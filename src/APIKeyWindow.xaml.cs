@@ -16,7 +16,7 @@ namespace AITranslate
 
         private string mAPIKey = "";
 
-        private APIKeyTestResult mAPIKeyTestSuccess = APIKeyTestResult.Failue;
+        private APIKeyTestResult mAPIKeyTestResult = APIKeyTestResult.Failue;
 
         public APIKeyWindow()
         {
@@ -31,14 +31,14 @@ namespace AITranslate
 
         private async void CheckAPIKey()
         {
-            mAPIKeyTestSuccess = await DoTestRequest(textbox_key.Text);
+            mAPIKeyTestResult = await DoTestRequest(textbox_key.Text);
 
             ShowAPIKeyTestResult();
         }
 
         private void ShowAPIKeyTestResult()
         {
-            if (mAPIKeyTestSuccess == APIKeyTestResult.Success)
+            if (mAPIKeyTestResult == APIKeyTestResult.Success)
             {
                 // APIキーを保存し、画面へ送信する
                 MainWindow.Manager.SaveApiKey(mAPIKey);
@@ -50,7 +50,7 @@ namespace AITranslate
                 DialogResult = true;
                 Close();
             }
-            else if (mAPIKeyTestSuccess == APIKeyTestResult.QuotaLimit)
+            else if (mAPIKeyTestResult == APIKeyTestResult.QuotaLimit)
             {
                 MessageBox.Show("ご入力いただいたAPIキーによる、ChatGPTへのアクセスが利用限度の超過により中断されました。" +
                                         "\r\n無料版のAPIキーでは、料金または期間のどちらかが無料の上限に達している可能性があります。" +

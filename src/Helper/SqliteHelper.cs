@@ -563,7 +563,7 @@ namespace AITranslate.Helper
 
             #endregion
 
-            #region SqlcipaCursor 操作
+            #region SqlCursor 操作
 
             [DllImport("sqlcipher.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi)]
             internal static extern int sqlite3_prepare_v2(IntPtr db, byte[] zSql, int nByte, out IntPtr sqlite3_stmt, IntPtr pzTail);
@@ -641,7 +641,7 @@ namespace AITranslate.Helper
             #region SQLite 钩子函数
 
             [DllImport("sqlcipher.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi)]
-            internal static extern void sqlite3_update_hook(IntPtr sqlite3_stmt, SqliteUpdateCallBack callBack, byte[] zHeader);
+            internal static extern void sqlite3_update_hook(IntPtr db, SqliteUpdateCallBack callBack, byte[] pArg);
 
             #endregion
         }
